@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public class ResearchTarget : MonoBehaviour
+{
+    public string message;
+    void Start()
+    {
+        
+    }
+}
