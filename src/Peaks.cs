@@ -60,7 +60,7 @@ public class Peaks : TriggerGO_Base
     {
         if (!player.IsDeath)
         {
-            player.Death();
+            player.Death(false);
 
             AudioManager2.main.PlayAudioInWorld("pain", AudioType.World, transform.position);
         }

@@ -1,0 +1,5 @@
+public enum EventSignal
+{
+    GetPartOfMind,
+    ChangeLanguage
+}

@@ -1,0 +1,5 @@
+public enum LanguageID
+{
+    EN,
+    RU
+}
