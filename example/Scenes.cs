@@ -116,7 +116,7 @@ public static class Scenes
         bridge.groundCollider.enabled = false;
         tiles.Add(bridge.gameObject);
         watches.Add(("bridge", () => bridge.groundCollider.enabled ? "up" : "down"));
-        TriggerButton button1 = MakeButton("button 1", 1, 2, bridge);
+        MakeButton("button 1", 1, 2, bridge);
         MakePeaks("spikes 1", 3, 1, true);
         MakePeaks("spikes 2", 11, 1, true);
         Cage cage = Trigger<Cage>("cage", 6, 1);
@@ -136,7 +136,7 @@ public static class Scenes
         book.openBookGO = Obj("open", book.transform);
 
         Mirror mirror1 = MakeMirror("mirror 1", 6, 4, -90f, 6, 4);
-        Mirror mirror2 = MakeMirror("mirror 2", 0, 0, 90f, 1, 0);
+        MakeMirror("mirror 2", 0, 0, 90f, 1, 0);
         GameObject portrait = At("research target", 5, 4);
         portrait.AddComponent<ResearchTarget>().message = "An old portrait of the king.";
         Box(portrait, 1f, 1f, 0.5f, true);
