@@ -34,13 +34,29 @@ public static class Driver
             case "interact": Press("Interact"); break;
             case "apply": Press("Apply"); break;
             case "exit": Press("Exit"); break;
-            case "mouse":
-                Host.MousePosition = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+            case "mouse" when Numbers(words, 2, out float[] position):
+                Host.MousePosition = new Vector2(position[0], position[1]);
                 Host.Run(0.1f, Step);
                 break;
-            case "wait": Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture), Step); break;
+            case "wait" when Numbers(words, 1, out float[] seconds): Host.Run(seconds[0], Step); break;
             default: Console.WriteLine("commands: up, down, left, right, interact, apply, exit, mouse X Y, wait SECONDS, quit"); break;
         }
+    }
+
+    /// <summary>
+    /// Reads the numbers after the command word; a missing or mistyped one makes the command unknown.
+    /// </summary>
+    private static bool Numbers(string[] words, int count, out float[] numbers)
+    {
+        numbers = new float[count];
+        for (int i = 0; i < count; i++)
+        {
+            if (words.Length <= i + 1 || !float.TryParse(words[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i]))
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     /// <summary>

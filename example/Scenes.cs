@@ -79,6 +79,8 @@ public static class Scenes
         SetField(start, "startButton", Button(start.transform, "new_game", 3, start.Start_Click));
         SetField(start, "continueButton", Button(start.transform, "continue", 4, start.Continue_Click));
         SetField(start, "exitButton", Button(start.transform, "exit", 5, start.Exit_Click));
+        Button(start.transform, "reset_settings", 6, settings.ResetToDefault);
+        Button(start.transform, "next_track", 7, settings.NextMusicTrack);
     }
 
     private static void Level1()
@@ -123,7 +125,9 @@ public static class Scenes
         cage.animator = Anim(cage.gameObject, 1f);
         watches.Add(("cage", () => cage.animator.time >= cage.animator.clipLength ? "open" : cage.animator.time > 0 ? "moving" : "closed"));
         TriggerButton button2 = MakeButton("button 2", 5, 2, cage, MakePeaks("spikes 3", 5, 1, false));
-        MakePouf(2, 2);
+        MakePouf("pouf", 2, 2);
+        // Only the original may push it: the reflection bounces off.
+        MakePouf("pouf for original", 13, 4).forOriginal = true;
 
         Note note = Trigger<Note>("note", 4, 2);
         note.message = "Do not trust the one in the mirror.";
@@ -346,9 +350,9 @@ public static class Scenes
         return peaks;
     }
 
-    private static void MakePouf(int x, int z)
+    private static Pouf MakePouf(string name, int x, int z)
     {
-        Pouf pouf = Trigger<Pouf>("pouf", x, z);
+        Pouf pouf = Trigger<Pouf>(name, x, z);
         // A smaller trigger is entered once the pushing player has turned to its step.
         pouf.GetComponent<BoxCollider>().size = new Vector3(0.8f, 1f, 0.8f);
         pouf.wallsLayerMask = 1 << WallLayer;
@@ -372,7 +376,8 @@ public static class Scenes
         pouf.wallColliderS = Side("S", new Vector3(0, 0, -0.6f));
         pouf.wallColliderE = Side("E", new Vector3(0.6f, 0, 0));
         pouf.wallColliderW = Side("W", new Vector3(-0.6f, 0, 0));
-        watches.Add(("pouf", () => pouf.gameObject.activeSelf ? Cell(pouf.transform) + (pouf.enabled ? "" : " falling") : null));
+        watches.Add((name, () => pouf.gameObject.activeSelf ? Cell(pouf.transform) + (pouf.enabled ? "" : " falling") : null));
+        return pouf;
     }
 
     private static Mirror MakeMirror(string name, int x, int z, float yaw, int exitX, int exitZ)

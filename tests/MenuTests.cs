@@ -26,7 +26,7 @@ public class MenuTests : GameTest
     {
         Start("up");
         Assert.Equal("music", Focus);
-        Play("down", "down", "down", "down");
+        Play("down", "down", "down", "down", "down", "down");
         Assert.Equal("language", Focus);
         Play("mouse 400 440");
         Assert.Equal("sound", Focus);
@@ -52,15 +52,27 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void SettingsSlidersSaveAndApplyVolumes()
+    public void SettingsSlidersSaveAndApplyVolumesResetAndNextTrackCycles()
     {
         Start("up", "right");
         Assert.Equal(0.45f, PlayerData.Instance.Music, 3);
         Assert.Equal(0.45f, AudioManager2.main.musicSource.volume, 3);
+        AudioTemplate loop = AudioManager2.main.PlayAudioInWorld("fairy", AudioType.World, Vector3.zero);
         Play("up", "left");
         Assert.Equal(0.4f, PlayerData.Instance.Sound, 3);
+        Assert.Equal(0.4f, loop.source.volume, 3);
         PlayerData stored = JsonUtility.FromJson<PlayerData>(PlayerPrefs.GetString("player_data"));
         Assert.Equal((0.4f, 0.45f), (stored.Sound, stored.Music));
+        Play("up", "up", "up", "apply");
+        Assert.Equal("reset_settings", Focus);
+        Assert.Equal((0.5f, 0.5f), (Find<Slider>("sound").value, Find<Slider>("music").value));
+        Assert.Equal((0.5f, 0.5f), (loop.source.volume, AudioManager2.main.musicSource.volume));
+        stored = JsonUtility.FromJson<PlayerData>(PlayerPrefs.GetString("player_data"));
+        Assert.Equal((0.5f, 0.5f), (stored.Sound, stored.Music));
+        Play("down", "apply");
+        Assert.Equal("music-2", AudioManager2.main.musicSource.clip.name);
+        Play("apply");
+        Assert.Equal("music-1", AudioManager2.main.musicSource.clip.name);
     }
 
     [Fact]

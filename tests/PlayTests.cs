@@ -109,12 +109,17 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void PoufIsPushedOneCellAndFallsOffTheEdge()
+    public void PoufIsPushedAndFallsOffTheEdgeAndTheReflectionBouncesOffTheOriginalsPouf()
     {
         Start("apply", "down", "left");
         Pouf pouf = Find<Pouf>();
         Assert.Equal((1, 2), Cell(pouf));
-        Play("left", "left");
+        Assert.Equal((12, 4), Cell(Reflection));
+        Play("left");
+        // The reflection walks into the pouf only the original may push and bounces back.
+        Assert.Equal((12, 4), Cell(Reflection));
+        Assert.Equal((13, 4), Cell(Find<Pouf>("pouf for original")));
+        Play("left");
         Assert.False(pouf.enabled);
         Play("wait 2");
         Assert.False(pouf.gameObject.activeSelf);

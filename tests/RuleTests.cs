@@ -44,7 +44,6 @@ public class RuleTests : GameTest
     [Theory]
     [InlineData("wall")]
     [InlineData("pouf")]
-    [InlineData("for original")]
     public void BlockedPoufStaysAndThePlayerDoesNotPass(string blocker)
     {
         Start("apply", "down");
@@ -55,19 +54,9 @@ public class RuleTests : GameTest
             wall.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             Place(wall.transform, 1, 2);
         }
-        else if (blocker == "pouf")
-        {
-            Place(Object.Instantiate(pouf.gameObject).transform, 1, 2);
-        }
         else
         {
-            pouf.forOriginal = true;
-            Place(Original, 9, 2);
-            Place(Reflection, 1, 2);
-            Play("left");
-            Assert.Equal((1, 2), Cell(Reflection));
-            Assert.Equal((2, 2), Cell(pouf));
-            return;
+            Place(Object.Instantiate(pouf.gameObject).transform, 1, 2);
         }
         Host.Run(0.2f);
         Play("left");
@@ -81,7 +70,7 @@ public class RuleTests : GameTest
         Start("up", "up", "up");
         Assert.Equal("language", Focus);
         Play("up");
-        Assert.Equal("exit", Focus);
+        Assert.Equal("next_track", Focus);
         Play("mouse 400 440", "down", "wait 0.2");
         Assert.Equal("music", Focus);
         Play("mouse 10 10");
@@ -370,20 +359,6 @@ public class RuleTests : GameTest
         Play("apply");
         Assert.Equal(1, Scene);
         Assert.NotSame(before, Original);
-    }
-
-    [Fact]
-    public void VolumesResetToHalfAndMusicTracksCycle()
-    {
-        Start();
-        AudioTemplate loop = AudioManager2.main.PlayAudioInWorld("fairy", AudioType.World, Vector3.zero);
-        Find<UI_SettingsScreen>().ResetToDefault();
-        Assert.Equal((0.5f, 0.5f), (PlayerData.Instance.Sound, PlayerData.Instance.Music));
-        Assert.Equal((0.5f, 0.5f), (loop.source.volume, AudioManager2.main.musicSource.volume));
-        AudioManager2.main.NextMusicTrack(false);
-        Assert.Equal("music-2", AudioManager2.main.musicSource.clip.name);
-        AudioManager2.main.NextMusicTrack(false);
-        Assert.Equal("music-1", AudioManager2.main.musicSource.clip.name);
     }
 
     [Fact]
