@@ -207,7 +207,7 @@ public static class AdditionalExtension
             if (transforms[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(transforms[i].position);
 
-            if (tempDistance < nearestDistance)
+            if (nearestTransform == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
                 nearestTransform = transforms[i];
@@ -342,7 +342,7 @@ public static class AdditionalExtension
             if (scripts[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
 
-            if (tempDistance < nearestDistance)
+            if (nearestTransform == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
                 nearestTransform = scripts[i].transform;
@@ -371,7 +371,7 @@ public static class AdditionalExtension
             if (scripts[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
 
-            if (tempDistance < nearestDistance)
+            if (nearestTransform == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
                 nearestTransform = scripts[i];
@@ -418,7 +418,7 @@ public static class AdditionalExtension
             if (scripts[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
 
-            if (tempDistance < nearestDistance)
+            if (nearestTransform == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
                 nearestTransform = scripts[i];
@@ -447,7 +447,7 @@ public static class AdditionalExtension
             if (scripts[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
 
-            if (tempDistance < nearestDistance)
+            if (nearestTransform == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
                 nearestTransform = scripts[i].transform;
@@ -478,7 +478,7 @@ public static class AdditionalExtension
             if (scripts[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
 
-            if (tempDistance < nearestDistance)
+            if (nearestTransform == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
                 nearestTransform = scripts[i];
@@ -605,7 +605,7 @@ public static class AdditionalExtension
         for (int i = 1; i < scripts.Count; i++)
         {
             if (scripts[i] == null) continue;
-            if (syncList[i].y > maxY)
+            if (result == null || syncList[i].y > maxY)
             {
                 result = scripts[i];
                 maxY = syncList[i].y;
@@ -631,7 +631,7 @@ public static class AdditionalExtension
         for (int i = 1; i < scripts.Count; i++)
         {
             if (scripts[i] == null) continue;
-            if (syncList[i].y < minY)
+            if (result == null || syncList[i].y < minY)
             {
                 result = scripts[i];
                 minY = syncList[i].y;
@@ -795,6 +795,7 @@ public static class AdditionalExtension
         List<float> co = new List<float>();
         List<int> ct = new List<int>();
         int result = 0;
+        float moda = 0;
         for (int i = 0; i < list.Count; i++)
         {
             if (co.Contains(list[i]))
@@ -812,9 +813,10 @@ public static class AdditionalExtension
             if (ct[i] > result)
             {
                 result = ct[i];
+                moda = co[i];
             }
         }
-        return result;
+        return moda;
     }
     /// <summary>
     /// Среднее арифметическое
@@ -944,14 +946,15 @@ public static class AdditionalExtension
             if (m1.name[i] == ' ' || m2.name[i] == ' ') return true;
             if (m1.name[i] != m2.name[i]) return false;
         }
-        return true;
+        string longer = m1.name.Length > len ? m1.name : m2.name;
+        return longer.Length == len || longer[len] == ' ';
     }
     /// <summary>
     /// Возвращает окончание слова "реклам"(это не ошибка, заполняется название) в русском языке.
     /// </summary>
     public static string ADLabel(int count)
     {
-        if (count >= 5 && count <= 20)
+        if (count % 100 >= 5 && count % 100 <= 20)
         {
             return "реклам";
         }
@@ -1103,9 +1106,9 @@ public static class AdditionalExtension
     public static bool IsForward_Angle45(this Vector3 forward, Vector3 vectorToPoint)
     {
         Vector3 left = new Vector3(-forward.z, 0, forward.x);
-        if (!((left + forward) * 0.5f).IsLeft(vectorToPoint)) return false;
+        if (!((left + forward) * 0.5f).IsRight(vectorToPoint)) return false;
         Vector3 right = new Vector3(forward.z, 0, -forward.x);
-        if (((right + forward) * 0.5f).IsRight(vectorToPoint)) return true;
+        if (((right + forward) * 0.5f).IsLeft(vectorToPoint)) return true;
         return false;
     }
 

@@ -35,7 +35,7 @@ public class InertiaRotator : MonoBehaviour
 
     private void Update()
     {
-        func.Invoke(sign);
+        func?.Invoke(sign);
     }
 
     void InertiaX(float sign)

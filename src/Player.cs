@@ -101,6 +101,7 @@ public class Player : MonoBehaviour
     public void Restart()
     {
         transform.position = startPos;
+        death = false;
         HasCrown = false;
         ragdoll.DeactivateRagdoll();
         gameObject.SetActive(true);

@@ -61,8 +61,9 @@ public class RagdollController : MonoBehaviour
     {
         Rigidbody[] array = animator != null ? animator.gameObject.GetComponentsInChildren<Rigidbody>() : gameObject.GetComponentsInChildren<Rigidbody>();
         int index = 0;
-        bonesRB = new Rigidbody[array.Length - 1];
-        bonesColliders = new Collider[array.Length - 1];
+        int bonesCount = System.Array.FindAll(array, rb => rb.gameObject != gameObject).Length;
+        bonesRB = new Rigidbody[bonesCount];
+        bonesColliders = new Collider[bonesCount];
         for(int i = 0; i < array.Length; i++)
         {
             if(array[i].gameObject == this.gameObject)

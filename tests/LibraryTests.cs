@@ -2,7 +2,9 @@
  * Jobs 23 to 29: library calls with no level, each from a short host snippet that builds the few
  * objects needed in code.
  */
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -20,6 +22,14 @@ public class LibraryTests : GameTest
         rect.position = new Vector3(100, 100, 0);
         Assert.True(new Vector2(140, 60).PointInRect(rect));
         Assert.False(new Vector2(160, 100).PointInRect(rect));
+        Assert.Equal(4f, new List<float> { 1.5f, 4f, 4f }.Moda());
+        Assert.True(Vector3.forward.IsForward_Angle45(Vector3.forward));
+        Assert.False(Vector3.forward.IsForward_Angle45(Vector3.back));
+        // A missing first item and the rest more than 10 units away.
+        Transform far = new GameObject("far").transform;
+        far.position = new Vector3(20, 0, 0);
+        Assert.Same(far, Vector3.zero.NearestTransformXZ(new List<Transform> { null, far }));
+        Assert.Same(far.gameObject, Vector3.zero.NearestGameObjectXZ(new List<GameObject> { null, far.gameObject }));
 
         List<CoordsZX_Counter> cells = new List<CoordsZX_Counter>();
         cells.AddCounter(new CoordsZX(1, 2), 3, 4, 5);
@@ -127,10 +137,16 @@ public class LibraryTests : GameTest
         follower.target = target.transform;
         InertiaRotator rotator = new GameObject("rotator").AddComponent<InertiaRotator>();
         rotator.axis = UnityEngine.Animations.Axis.Y;
+        new GameObject("no axis").AddComponent<InertiaRotator>();
+        TextWriter stderr = Console.Error;
+        StringWriter errors = new StringWriter();
+        Console.SetError(errors);
         Host.Frame(0.02f);
         target.transform.position = new Vector3(2, 0, 1);
         rotator.transform.position = Vector3.right;
         Host.Frame(0.02f);
+        Console.SetError(stderr);
+        Assert.Equal("", errors.ToString());
         Assert.Equal(target.transform.position, follower.transform.position);
         Assert.True(Quaternion.Angle(Quaternion.identity, rotator.transform.rotation) > 0f);
 
@@ -155,6 +171,14 @@ public class LibraryTests : GameTest
         ragdoll.RemoveRagdoll();
         Assert.Null(ragdoll.bonesRB);
         Assert.False(bone.TryGetComponent(out Rigidbody _) || bone.TryGetComponent(out Joint _) || bone.TryGetComponent(out Collider _));
+        // With no rigidbody on the root, every one found is a bone.
+        GameObject loose = new GameObject("loose");
+        GameObject looseBone = new GameObject("loose bone");
+        looseBone.transform.SetParent(loose.transform);
+        looseBone.AddComponent<Rigidbody>();
+        RagdollController looseRagdoll = loose.AddComponent<RagdollController>();
+        looseRagdoll.AutoSetup();
+        Assert.Single(looseRagdoll.bonesRB);
 
         Start("apply", "up", "right");
         Player reflection = Reflection;
@@ -162,9 +186,12 @@ public class LibraryTests : GameTest
         Assert.False(reflection.keys[0].gameObject.activeSelf);
         Assert.Empty(reflection.collectedKeysOriginals);
         reflection.ragdoll.ActivateRagdoll();
+        reflection.Death(false);
         reflection.Restart();
         Assert.Equal((11, 3), Cell(reflection));
         Assert.True(reflection.animator.enabled && reflection.ragdoll.mainCollider.enabled);
+        Play("right");
+        Assert.Equal((10, 3), Cell(reflection));
     }
 
     private static string Type(TMP_InputValidator validator, string typed)
