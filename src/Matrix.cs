@@ -250,7 +250,7 @@ public class Matrix : MonoBehaviour
         {
             if (coords.x - X < 0)
             {
-                startX = coords.x;
+                startX = 0;
             }
             else
             {
@@ -258,7 +258,7 @@ public class Matrix : MonoBehaviour
             }
             if (coords.x + X >= cellsX)
             {
-                maxX = coords.x;
+                maxX = cellsX - 1;
             }
             else
             {
@@ -266,7 +266,7 @@ public class Matrix : MonoBehaviour
             }
             if (coords.z - X < 0)
             {
-                startZ = coords.z;
+                startZ = 0;
             }
             else
             {
@@ -274,7 +274,7 @@ public class Matrix : MonoBehaviour
             }
             if (coords.z + X >= cellsZ)
             {
-                maxZ = coords.z;
+                maxZ = cellsZ - 1;
             }
             else
             {
@@ -735,7 +735,7 @@ public class Matrix : MonoBehaviour
                 recStartCoords.Set(recPrePath[i - 1]);
                 recRightV = (recPrePath[i] - recPrePath[i - 1]).ToCrossVector();
                 recLeftV = (recPrePath[i] - recPrePath[i - 1]).ToCrossVector();
-                while (i + 1 < recPrePath.Count && HasWall(recPrePath[i], recPrePath[i + 1]))
+                while (i + 1 < recPrePath.Count && (!CellWalkable(recPrePath[i]) || HasWall(recPrePath[i], recPrePath[i + 1])))
                 {
                     i++;
                 }
@@ -752,7 +752,7 @@ public class Matrix : MonoBehaviour
                     {
                         if (searchShortest)
                         {
-                            shortest.Clear();
+                            shortest = new List<CoordsZX>();
                             shortest.AddRange(recSubPath);
                         }
                         recSubPath.Clear();

@@ -45,6 +45,8 @@ public class Mirror : TriggerGO_Base
         {
             all.Add(this);
         }
+        // Deactivation stops the light's refresh; Start has run once, so it is started again here.
+        if (moveAction != null) StartCoroutine(Start());
     }
     private void OnDisable()
     {

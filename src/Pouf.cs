@@ -59,12 +59,11 @@ public class Pouf : TriggerGO_Base
                 player.PoufBounce(this);
                 return;
             }
-            this.owner = player;
-            
             if (!(Physics.Raycast(transform.position + Vector3.up * 0.1f, vector, cellSize, wallsLayerMask)
                 || Physics.Raycast(transform.position + Vector3.up * 0.1f, vector, cellSize, playerLayerMask))
             )
             {
+                this.owner = player;
                 MakeStep(vector);
             }
         }

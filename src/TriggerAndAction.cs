@@ -95,8 +95,9 @@ public class TriggerAndAction : MonoBehaviour
             need_help = false;
             triggered.helpWidget.Hide();
             eventOnGetRose?.Invoke();
+            Player player = triggered;
             this.StartTimer(0.3f, () => {
-                triggered.transform.rotation = targetRotate.rotation;
+                player.transform.rotation = targetRotate.rotation;
                 clone.transform.rotation = targetRotate.rotation;
             });
             this.StartTimer(0.7f, () => {

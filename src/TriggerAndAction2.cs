@@ -106,10 +106,11 @@ public class TriggerAndAction2 : MonoBehaviour
 
             eventOnGetRose?.Invoke();
 
+            Player player = triggered;
             this.StartTimer(0.3f, () =>
             {
-                triggered.transform.position = targetAlignPoint.position;
-                triggered.transform.rotation = targetAlignPoint.rotation;
+                player.transform.position = targetAlignPoint.position;
+                player.transform.rotation = targetAlignPoint.rotation;
             });
             this.StartTimer(0.7f, () =>
             {

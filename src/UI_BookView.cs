@@ -83,6 +83,7 @@ public class UI_BookView : UI_Screen_Base
         currentPages = pages;
         gameObject.SetActive(true);
         ShowPage();
+        applyPressed = true;
     }
 
     void ShowPage()

@@ -41,6 +41,7 @@ public class UI_Dialog : UI_Screen_Base
         currentDialogs = dialogs;
 
         ShowMessage();
+        applyPressed = true;
     }
 
     public override void Hide(bool clickSound = false)

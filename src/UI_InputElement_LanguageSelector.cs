@@ -32,13 +32,15 @@ public class UI_InputElement_LanguageSelector : UI_InputElement
     }
 
     /// <summary>
-    /// The non-current items go to the end in list order. With items A, B, C and B current, the
-    /// order becomes B, A, C.
+    /// The non-current items go to the end in list order, starting after the current one and
+    /// wrapping. With items A, B, C and B current, the order becomes B, C, A.
     /// </summary>
     private void SortItems()
     {
-        for (int i = 0; i < items.Count; i++)
+        int start = items.FindIndex(item => item.languageID == PlayerData.Instance.language) + 1;
+        for (int n = 0; n < items.Count; n++)
         {
+            int i = (start + n) % items.Count;
             if (items[i].languageID == PlayerData.Instance.language)
             {
                 items[i].transform.SetAsFirstSibling();
@@ -61,7 +63,7 @@ public class UI_InputElement_LanguageSelector : UI_InputElement
     {
         for (int i = 0; i < items.Count; i++)
         {
-            // After SortItems, sibling 1 is the first other language in list order.
+            // After SortItems, sibling 1 is the next language in list order, wrapping.
             if (items[i].transform.GetSiblingIndex() == 1)
             {
                 PlayerData.Instance.SetNewLanguage(items[i].languageID);

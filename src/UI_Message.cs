@@ -46,7 +46,7 @@ public class UI_Message : MonoBehaviour
         }
         else
         {
-            gameObject.SetActive(true);
+            gameObject.SetActive(false);
         }
     }
 }

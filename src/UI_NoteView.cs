@@ -63,6 +63,7 @@ public class UI_NoteView : UI_Screen_Base
         messageRootLarge.SetActive(false);
         photoRoot.SetActive(true);
         gameObject.SetActive(true);
+        applyPressed = true;
     }
 
     public override void Hide(bool clickSound = false)

@@ -38,6 +38,13 @@ public class PlayTests : GameTest
         Assert.True(Obj("mirror 1").GetComponent<Mirror>().lightGO.activeSelf);
         Play("right");
         Assert.Equal((1, 0), Cell(Original));
+        // A mirror switched off and on again still follows the other mirror.
+        GameObject mirror1 = Obj("mirror 1");
+        mirror1.SetActive(false);
+        mirror1.SetActive(true);
+        Obj("mirror 2").SetActive(false);
+        Play("wait 0.6");
+        Assert.False(mirror1.GetComponent<Mirror>().lightGO.activeSelf);
     }
 
     [Fact]
@@ -138,6 +145,18 @@ public class PlayTests : GameTest
         Assert.Equal("player", LevelManager.currentInput);
         Play("interact");
         Assert.True(view.gameObject.activeSelf);
+        // A photo opened while Apply is held, the level's first view, stays until Apply is pressed again.
+        Load(1);
+        Play("right", "down");
+        view = LevelManager.main.noteView;
+        Find<Note>().isPhoto = true;
+        Host.SetPressed("Apply", true);
+        Play("interact");
+        Host.SetPressed("Apply", false);
+        Play("wait 0.1");
+        Assert.True(view.photoRoot.activeSelf && view.gameObject.activeSelf);
+        Play("apply");
+        Assert.False(view.gameObject.activeSelf);
     }
 
     [Fact]
@@ -151,6 +170,13 @@ public class PlayTests : GameTest
         Play("apply");
         Assert.False(view.gameObject.activeSelf);
         Assert.Equal("player", LevelManager.currentInput);
+        // Opened while Apply is held, the level's first view still shows page one.
+        Load(1);
+        Play("right");
+        Host.SetPressed("Apply", true);
+        Play("up");
+        Host.SetPressed("Apply", false);
+        Assert.Equal("Page one: the palace.", LevelManager.main.bookView.messageTMP.text);
     }
 
     [Fact]
@@ -170,6 +196,13 @@ public class PlayTests : GameTest
         Play("apply");
         Assert.False(dialog.gameObject.activeSelf);
         Assert.True(Obj("ending").activeSelf);
+        // Opened while Apply is held, the level's first view still shows the first line.
+        Load(2);
+        Play("up");
+        Host.SetPressed("Apply", true);
+        Play("interact");
+        Host.SetPressed("Apply", false);
+        Assert.True(LevelManager.main.dialogView.rightView.root.activeSelf);
     }
 
     [Fact]
@@ -208,6 +241,7 @@ public class PlayTests : GameTest
         Assert.True(message.animator.time < message.animator.clipLength);
         Play("wait 2");
         Assert.Equal(message.animator.clipLength, message.animator.time);
+        Assert.False(message.gameObject.activeSelf);
     }
 
     [Fact]

@@ -14,6 +14,8 @@ public class RuleTests : GameTest
     [InlineData(5, 1, 9, 1)]
     [InlineData(8, 0, 13, 5)]
     [InlineData(2, 6, 5, 0)]
+    [InlineData(10, 2, 13, 2)]
+    [InlineData(0, 5, 8, 2)]
     public void PathLeadsCellByCellRoundWallsToTheFinish(int sx, int sz, int fx, int fz)
     {
         Start("apply");
@@ -62,6 +64,23 @@ public class RuleTests : GameTest
         Play("left");
         Assert.Equal((3, 2), Cell(Original));
         Assert.Equal((2, 2), Cell(pouf));
+    }
+
+    [Fact]
+    public void PoufBlockedByAPlayerStaysFreeAndIsPushedOnceTheWayIsClear()
+    {
+        Start("apply", "down");
+        Pouf pouf = Find<Pouf>();
+        GameObject other = new GameObject("other player") { layer = Scenes.PlayerLayer };
+        other.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+        Place(other.transform, 1, 2);
+        Host.Run(0.2f);
+        Play("left");
+        Assert.Equal((2, 2), Cell(pouf));
+        Assert.Null(pouf.Owner);
+        Object.Destroy(other);
+        Play("right", "left");
+        Assert.Equal((1, 2), Cell(pouf));
     }
 
     [Fact]
