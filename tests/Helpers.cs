@@ -47,6 +47,14 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    /// <summary>Plays the commands with Apply held down all the while.</summary>
+    protected static void PlayHoldingApply(params string[] commands)
+    {
+        Host.SetPressed("Apply", true);
+        Play(commands);
+        Host.SetPressed("Apply", false);
+    }
+
     /// <summary>Loads a scene by build index and lets it wake, as a level's exit does.</summary>
     protected static void Load(int index)
     {

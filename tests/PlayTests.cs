@@ -150,9 +150,7 @@ public class PlayTests : GameTest
         Play("right", "down");
         view = LevelManager.main.noteView;
         Find<Note>().isPhoto = true;
-        Host.SetPressed("Apply", true);
-        Play("interact");
-        Host.SetPressed("Apply", false);
+        PlayHoldingApply("interact");
         Play("wait 0.1");
         Assert.True(view.photoRoot.activeSelf && view.gameObject.activeSelf);
         Play("apply");
@@ -173,9 +171,7 @@ public class PlayTests : GameTest
         // Opened while Apply is held, the level's first view still shows page one.
         Load(1);
         Play("right");
-        Host.SetPressed("Apply", true);
-        Play("up");
-        Host.SetPressed("Apply", false);
+        PlayHoldingApply("up");
         Assert.Equal("Page one: the palace.", LevelManager.main.bookView.messageTMP.text);
     }
 
@@ -199,9 +195,7 @@ public class PlayTests : GameTest
         // Opened while Apply is held, the level's first view still shows the first line.
         Load(2);
         Play("up");
-        Host.SetPressed("Apply", true);
-        Play("interact");
-        Host.SetPressed("Apply", false);
+        PlayHoldingApply("interact");
         Assert.True(LevelManager.main.dialogView.rightView.root.activeSelf);
     }
 
