@@ -131,9 +131,8 @@ public static class AdditionalExtension
     }
     public static float SqrDistanceXZ(this Vector2 point_1, Vector3 point_2)
     {
-        Vector2 point_1_XZ = new Vector2(point_1.x, point_1.y);
         Vector2 point_2_XZ = new Vector2(point_2.x, point_2.z);
-        return Vector2.SqrMagnitude(point_1_XZ - point_2_XZ);
+        return Vector2.SqrMagnitude(point_1 - point_2_XZ);
     }
     public static float SqrDistanceXZ(this Vector3 point_1, Vector2 point_2)
     {
@@ -142,9 +141,9 @@ public static class AdditionalExtension
 
     public static float UnsignedAngleXZ(this Vector3 v1, Vector3 v2)
     {
-        Vector2 vector_to_target = new Vector2(v1.x, v1.z);
-        Vector2 vector_forward = new Vector2(v2.x, v2.z);
-        return Vector2.Angle(vector_to_target, vector_forward);
+        Vector2 v1XZ = new Vector2(v1.x, v1.z);
+        Vector2 v2XZ = new Vector2(v2.x, v2.z);
+        return Vector2.Angle(v1XZ, v2XZ);
     }
 
     public static Vector3 ToX(this Vector3 point, float x)
@@ -215,7 +214,7 @@ public static class AdditionalExtension
         }
         return nearestTransform;
     }
-    public static Vector3 NearestXZ(this Vector3 point, List<Vector3> points, ref bool exsistPoint)
+    public static Vector3 NearestXZ(this Vector3 point, List<Vector3> points, ref bool pointExists)
     {
         float nearestDistance = 100;
         Vector3 result = Vector3.zero;
@@ -226,7 +225,7 @@ public static class AdditionalExtension
         }
         else
         {
-            exsistPoint = false;
+            pointExists = false;
             return Vector3.zero;
         }
         for (int i = 1; i < points.Count; i++)
@@ -239,10 +238,10 @@ public static class AdditionalExtension
                 result = points[i];
             }
         }
-        exsistPoint = true;
+        pointExists = true;
         return result;
     }
-    public static Vector2 NearestXZ(this Vector3 point, List<Vector2> points, ref bool exsistPoint)
+    public static Vector2 NearestXZ(this Vector3 point, List<Vector2> points, ref bool pointExists)
     {
         float nearestDistance = 100;
         Vector2 result = Vector2.zero;
@@ -253,7 +252,7 @@ public static class AdditionalExtension
         }
         else
         {
-            exsistPoint = false;
+            pointExists = false;
             return Vector2.zero;
         }
         for (int i = 1; i < points.Count; i++)
@@ -266,7 +265,7 @@ public static class AdditionalExtension
                 result = points[i];
             }
         }
-        exsistPoint = true;
+        pointExists = true;
         return result;
     }
     /// <summary>
@@ -353,45 +352,45 @@ public static class AdditionalExtension
     /// <summary>
     /// Ближайший GameObject в листе. Возврат null, если лист пуст.
     /// </summary>
-    public static GameObject NearestGameObjectXZ(this Vector3 point, List<GameObject> scripts)
+    public static GameObject NearestGameObjectXZ(this Vector3 point, List<GameObject> objects)
     {
         float nearestDistance = 100;
-        GameObject nearestTransform = null;
-        if (scripts.Count > 0)
+        GameObject nearestGameObject = null;
+        if (objects.Count > 0)
         {
-            if (scripts[0] != null)
+            if (objects[0] != null)
             {
-                nearestDistance = point.SqrDistanceXZ(scripts[0].transform.position);
-                nearestTransform = scripts[0];
+                nearestDistance = point.SqrDistanceXZ(objects[0].transform.position);
+                nearestGameObject = objects[0];
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < objects.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
+            if (objects[i] == null) continue;
+            float tempDistance = point.SqrDistanceXZ(objects[i].transform.position);
 
-            if (nearestTransform == null || tempDistance < nearestDistance)
+            if (nearestGameObject == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
-                nearestTransform = scripts[i];
+                nearestGameObject = objects[i];
             }
         }
-        return nearestTransform;
+        return nearestGameObject;
     }
-    public static GameObject GameObjectInRect(this List<GameObject> scripts, Vector3 corner_bl, Vector3 corner_fr)
+    public static GameObject GameObjectInRect(this List<GameObject> objects, Vector3 corner_bl, Vector3 corner_fr)
     {
         // левый нижний и правый верхний
-        for (int i = 0; i < scripts.Count; i++)
+        for (int i = 0; i < objects.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            if ((scripts[i].transform.position.z > corner_bl.z) &&
-                (scripts[i].transform.position.z < corner_fr.z) &&
-                (scripts[i].transform.position.x > corner_bl.x) &&
-                (scripts[i].transform.position.x < corner_fr.x)
+            if (objects[i] == null) continue;
+            if ((objects[i].transform.position.z > corner_bl.z) &&
+                (objects[i].transform.position.z < corner_fr.z) &&
+                (objects[i].transform.position.x > corner_bl.x) &&
+                (objects[i].transform.position.x < corner_fr.x)
                 )
             {
-                return scripts[i];
+                return objects[i];
             }
         }
 
@@ -400,16 +399,16 @@ public static class AdditionalExtension
     /// <summary>
     /// Ближайший монобех в MonoBehaviour[]. Возврат null, если массив пуст.
     /// </summary>
-    public static MonoBehaviour NearestMonobehaviourXZ(this Vector3 point, MonoBehaviour[] scripts)
+    public static MonoBehaviour NearestMonoBehaviourXZ(this Vector3 point, MonoBehaviour[] scripts)
     {
         float nearestDistance = 100;
-        MonoBehaviour nearestTransform = null;
+        MonoBehaviour nearestScript = null;
         if (scripts.Length > 0)
         {
             if (scripts[0] != null)
             {
                 nearestDistance = point.SqrDistanceXZ(scripts[0].transform.position);
-                nearestTransform = scripts[0];
+                nearestScript = scripts[0];
             }
         }
         else return null;
@@ -418,13 +417,13 @@ public static class AdditionalExtension
             if (scripts[i] == null) continue;
             float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
 
-            if (nearestTransform == null || tempDistance < nearestDistance)
+            if (nearestScript == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
-                nearestTransform = scripts[i];
+                nearestScript = scripts[i];
             }
         }
-        return nearestTransform;
+        return nearestScript;
     }
     /// <summary>
     /// Ближайший transform в листе MonoBehaviour. Возврат null, если лист пуст.
@@ -458,55 +457,55 @@ public static class AdditionalExtension
     /// <summary>
     /// Ближайший GameObject в листе с его индексом. Возврат null, если лист пуст.
     /// </summary>
-    public static GameObject NearestGameObjectXZ(this Vector3 point, List<GameObject> scripts, ref int nearestIndex)
+    public static GameObject NearestGameObjectXZ(this Vector3 point, List<GameObject> objects, ref int nearestIndex)
     {
         float nearestDistance = 100;
-        GameObject nearestTransform = null;
+        GameObject nearestGameObject = null;
         nearestIndex = -1;
-        if (scripts.Count > 0)
+        if (objects.Count > 0)
         {
-            if (scripts[0] != null)
+            if (objects[0] != null)
             {
-                nearestDistance = point.SqrDistanceXZ(scripts[0].transform.position);
-                nearestTransform = scripts[0];
+                nearestDistance = point.SqrDistanceXZ(objects[0].transform.position);
+                nearestGameObject = objects[0];
                 nearestIndex = 0;
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < objects.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            float tempDistance = point.SqrDistanceXZ(scripts[i].transform.position);
+            if (objects[i] == null) continue;
+            float tempDistance = point.SqrDistanceXZ(objects[i].transform.position);
 
-            if (nearestTransform == null || tempDistance < nearestDistance)
+            if (nearestGameObject == null || tempDistance < nearestDistance)
             {
                 nearestDistance = tempDistance;
-                nearestTransform = scripts[i];
+                nearestGameObject = objects[i];
                 nearestIndex = i;
             }
         }
-        return nearestTransform;
+        return nearestGameObject;
     }
     /// <summary>
     /// Максимальный трансформ по Y
     /// </summary>
-    public static Transform MaxY(this List<Transform> scripts)
+    public static Transform MaxY(this List<Transform> transforms)
     {
         Transform result = null;
-        if (scripts.Count > 0)
+        if (transforms.Count > 0)
         {
-            if (scripts[0] != null)
+            if (transforms[0] != null)
             {
-                result = scripts[0];
+                result = transforms[0];
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < transforms.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            if (result == null || scripts[i].position.y > result.position.y)
+            if (transforms[i] == null) continue;
+            if (result == null || transforms[i].position.y > result.position.y)
             {
-                result = scripts[i];
+                result = transforms[i];
             }
         }
         return result;
@@ -514,23 +513,23 @@ public static class AdditionalExtension
     /// <summary>
     /// Минимальный трансформ по Y
     /// </summary>
-    public static Transform MinY(this List<Transform> scripts)
+    public static Transform MinY(this List<Transform> transforms)
     {
         Transform result = null;
-        if (scripts.Count > 0)
+        if (transforms.Count > 0)
         {
-            if (scripts[0] != null)
+            if (transforms[0] != null)
             {
-                result = scripts[0];
+                result = transforms[0];
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < transforms.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            if (result == null || scripts[i].position.y < result.position.y)
+            if (transforms[i] == null) continue;
+            if (result == null || transforms[i].position.y < result.position.y)
             {
-                result = scripts[i];
+                result = transforms[i];
             }
         }
         return result;
@@ -538,24 +537,24 @@ public static class AdditionalExtension
     /// <summary>
     /// Максимальный, с индексом
     /// </summary>
-    public static Transform MaxY(this List<Transform> scripts, ref int index)
+    public static Transform MaxY(this List<Transform> transforms, ref int index)
     {
         Transform result = null;
-        if (scripts.Count > 0)
+        if (transforms.Count > 0)
         {
-            if (scripts[0] != null)
+            if (transforms[0] != null)
             {
-                result = scripts[0];
+                result = transforms[0];
                 index = 0;
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < transforms.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            if (result == null || scripts[i].position.y > result.position.y)
+            if (transforms[i] == null) continue;
+            if (result == null || transforms[i].position.y > result.position.y)
             {
-                result = scripts[i];
+                result = transforms[i];
                 index = i;
             }
         }
@@ -564,76 +563,76 @@ public static class AdditionalExtension
     /// <summary>
     /// Минимальный, с индексом
     /// </summary>
-    public static Transform MinY(this List<Transform> scripts, ref int index)
+    public static Transform MinY(this List<Transform> transforms, ref int index)
     {
         Transform result = null;
-        if (scripts.Count > 0)
+        if (transforms.Count > 0)
         {
-            if (scripts[0] != null)
+            if (transforms[0] != null)
             {
-                result = scripts[0];
+                result = transforms[0];
                 index = 0;
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < transforms.Count; i++)
         {
-            if (scripts[i] == null) continue;
-            if (result == null || scripts[i].position.y < result.position.y)
+            if (transforms[i] == null) continue;
+            if (result == null || transforms[i].position.y < result.position.y)
             {
-                result = scripts[i];
+                result = transforms[i];
                 index = i;
             }
         }
         return result;
     }
 
-    public static Transform MaxY(this List<Transform> scripts, List<Vector3> syncList, ref int index)
+    public static Transform MaxY(this List<Transform> transforms, List<Vector3> syncList, ref int index)
     {
         Transform result = null;
         float maxY = 0;
-        if (scripts.Count > 0)
+        if (transforms.Count > 0)
         {
-            if (scripts[0] != null)
+            if (transforms[0] != null)
             {
-                result = scripts[0];
+                result = transforms[0];
                 maxY = syncList[0].y;
                 index = 0;
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < transforms.Count; i++)
         {
-            if (scripts[i] == null) continue;
+            if (transforms[i] == null) continue;
             if (result == null || syncList[i].y > maxY)
             {
-                result = scripts[i];
+                result = transforms[i];
                 maxY = syncList[i].y;
                 index = i;
             }
         }
         return result;
     }
-    public static Transform MinY(this List<Transform> scripts, List<Vector3> syncList, ref int index)
+    public static Transform MinY(this List<Transform> transforms, List<Vector3> syncList, ref int index)
     {
         Transform result = null;
         float minY = 0;
-        if (scripts.Count > 0)
+        if (transforms.Count > 0)
         {
-            if (scripts[0] != null)
+            if (transforms[0] != null)
             {
-                result = scripts[0];
+                result = transforms[0];
                 minY = syncList[0].y;
                 index = 0;
             }
         }
         else return null;
-        for (int i = 1; i < scripts.Count; i++)
+        for (int i = 1; i < transforms.Count; i++)
         {
-            if (scripts[i] == null) continue;
+            if (transforms[i] == null) continue;
             if (result == null || syncList[i].y < minY)
             {
-                result = scripts[i];
+                result = transforms[i];
                 minY = syncList[i].y;
                 index = i;
             }
@@ -647,7 +646,7 @@ public static class AdditionalExtension
     {
         Vector3 result = Vector3.zero;
         int i, j;
-        List<float> z = new List<float>();
+        List<float> deviations = new List<float>();
         float max = 0;
         float current_max = 0;
 
@@ -655,15 +654,15 @@ public static class AdditionalExtension
         {
             for (j = 0; j < curve.Count; j++)
             {
-                z.Add(Mathf.Abs(selection[i].y - curve[j].y));
+                deviations.Add(Mathf.Abs(selection[i].y - curve[j].y));
             }
-            max = z.Max();
+            max = deviations.Max();
             if (max > current_max)
             {
                 current_max = max;
                 result = selection[i];
             }
-            z.Clear();
+            deviations.Clear();
         }
         return result;
     }
@@ -674,23 +673,23 @@ public static class AdditionalExtension
     {
         Vector3 result = Vector3.zero;
         int i, j;
-        List<float> z = new List<float>();
-        float min = 0;
+        List<float> deviations = new List<float>();
+        float max = 0;
         float current_min = float.MaxValue;
 
         for (i = 0; i < selection.Count; i++)
         {
             for (j = 0; j < curve.Count; j++)
             {
-                z.Add(Mathf.Abs(selection[i].y - curve[j].y));
+                deviations.Add(Mathf.Abs(selection[i].y - curve[j].y));
             }
-            min = z.Max();
-            if (min < current_min)
+            max = deviations.Max();
+            if (max < current_min)
             {
-                current_min = min;
+                current_min = max;
                 result = selection[i];
             }
-            z.Clear();
+            deviations.Clear();
         }
         return result;
     }
@@ -699,7 +698,7 @@ public static class AdditionalExtension
     /// </summary>
     public static bool CheckBitMask(this int _mask, int _type)
     {
-        return _mask == (_mask | 1 << _type) ? true : false;
+        return _mask == (_mask | 1 << _type);
     }
     /// <summary>
     /// Присваивает позиции Y трансформа значение y.
@@ -790,38 +789,38 @@ public static class AdditionalExtension
         }
         return result;
     }
-    public static float Moda(this List<float> list)
+    public static float Mode(this List<float> list)
     {
-        List<float> co = new List<float>();
-        List<int> ct = new List<int>();
-        int result = 0;
-        float moda = 0;
+        List<float> values = new List<float>();
+        List<int> counts = new List<int>();
+        int maxCount = 0;
+        float mode = 0;
         for (int i = 0; i < list.Count; i++)
         {
-            if (co.Contains(list[i]))
+            if (values.Contains(list[i]))
             {
-                ct[co.IndexOf(list[i])]++;
+                counts[values.IndexOf(list[i])]++;
             }
             else
             {
-                co.Add(list[i]);
-                ct.Add(1);
+                values.Add(list[i]);
+                counts.Add(1);
             }
         }
-        for (int i = 0; i < ct.Count; i++)
+        for (int i = 0; i < counts.Count; i++)
         {
-            if (ct[i] > result)
+            if (counts[i] > maxCount)
             {
-                result = ct[i];
-                moda = co[i];
+                maxCount = counts[i];
+                mode = values[i];
             }
         }
-        return moda;
+        return mode;
     }
     /// <summary>
     /// Среднее арифметическое
     /// </summary>
-    public static float ADV(this List<float> list)
+    public static float Average(this List<float> list)
     {
         if (list.Count == 0) return 0;
         float result = 0;
@@ -972,13 +971,13 @@ public static class AdditionalExtension
     /// <summary>
     /// Активация родительских объектов
     /// </summary>
-    public static void ActivateAllParents(this Transform script)
+    public static void ActivateAllParents(this Transform transform)
     {
-        Transform pr = script.parent;
-        while (pr != null)
+        Transform parent = transform.parent;
+        while (parent != null)
         {
-            pr.gameObject.SetActive(true);
-            pr = pr.parent;
+            parent.gameObject.SetActive(true);
+            parent = parent.parent;
         }
     }
     /// <summary>
@@ -1044,9 +1043,9 @@ public static class AdditionalExtension
     /// </summary>
     public static bool IsRight(this Vector3 forward, Vector3 vectorToPoint)
     {
-        Vector3 left = new Vector3(forward.z, 0, -forward.x);
+        Vector3 right = new Vector3(forward.z, 0, -forward.x);
         float k1 = -forward.z / forward.x;
-        float b1 = k1 * left.x + left.z;
+        float b1 = k1 * right.x + right.z;
         float sign_b1 = Mathf.Sign(b1);
 
         float b2 = vectorToPoint.z;
@@ -1057,9 +1056,9 @@ public static class AdditionalExtension
     }
     public static bool IsRight(this Vector2 forward, Vector2 vectorToPoint)
     {
-        Vector3 left = new Vector3(forward.y, 0, -forward.x);
+        Vector3 right = new Vector3(forward.y, 0, -forward.x);
         float k1 = -forward.y / forward.x;
-        float b1 = k1 * left.x + left.z;
+        float b1 = k1 * right.x + right.z;
         float sign_b1 = Mathf.Sign(b1);
 
         float b2 = vectorToPoint.y;
@@ -1143,15 +1142,15 @@ public static class AdditionalExtension
 
     public static Vector3 CenterPosition(this RectTransform rectTransform, float multiplier = 1f)
     {
-        Vector2 delta = ((RectTransform)rectTransform).sizeDelta;
-        Vector2 pivot = ((RectTransform)rectTransform).pivot;
+        Vector2 delta = rectTransform.sizeDelta;
+        Vector2 pivot = rectTransform.pivot;
         return rectTransform.position + new Vector3((0.5f - pivot.x) * delta.x, (0.5f - pivot.y) * delta.y, 0);
     }
     public static Vector3 CenterPositionGlobal(this RectTransform rectTransform, float multiplier = 1f)
     {
-        Vector2 delta = ((RectTransform)rectTransform).sizeDelta;
-        Vector2 pivot = ((RectTransform)rectTransform).pivot;
-        Vector3 scale = ((RectTransform)rectTransform).lossyScale;
+        Vector2 delta = rectTransform.sizeDelta;
+        Vector2 pivot = rectTransform.pivot;
+        Vector3 scale = rectTransform.lossyScale;
         return rectTransform.position + new Vector3((0.5f - pivot.x) * delta.x * scale.x, (0.5f - pivot.y) * delta.y * scale.y, 0);
     }
 
@@ -1160,11 +1159,10 @@ public static class AdditionalExtension
     /// </summary>
     public static void AlignCenterPosition(this RectTransform rectTransform, RectTransform otherRT)
     {
-        Vector2 delta = ((RectTransform)otherRT).sizeDelta;
-        Vector2 pivot = ((RectTransform)otherRT).pivot;
+        Vector2 delta = otherRT.sizeDelta;
+        Vector2 pivot = otherRT.pivot;
         Vector3 scale = otherRT.lossyScale;
-        Vector3 newPos = otherRT.position + new Vector3((0.5f - pivot.x) * delta.x * scale.x, (0.5f - pivot.y) * delta.y * scale.y, 0);
-        rectTransform.position = newPos;
+        rectTransform.position = otherRT.position + new Vector3((0.5f - pivot.x) * delta.x * scale.x, (0.5f - pivot.y) * delta.y * scale.y, 0);
     }
 
     /// <summary>

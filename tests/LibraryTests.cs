@@ -22,7 +22,7 @@ public class LibraryTests : GameTest
         rect.position = new Vector3(100, 100, 0);
         Assert.True(new Vector2(140, 60).PointInRect(rect));
         Assert.False(new Vector2(160, 100).PointInRect(rect));
-        Assert.Equal(4f, new List<float> { 1.5f, 4f, 4f }.Moda());
+        Assert.Equal(4f, new List<float> { 1.5f, 4f, 4f }.Mode());
         Assert.True(Vector3.forward.IsForward_Angle45(Vector3.forward));
         Assert.False(Vector3.forward.IsForward_Angle45(Vector3.back));
         // A missing first item and the rest more than 10 units away.
