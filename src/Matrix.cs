@@ -31,14 +31,13 @@ public class Matrix : MonoBehaviour
     private static CoordsZX recRightV = new CoordsZX();
     private static CoordsZX recLeftV = new CoordsZX();
     private static CoordsZX recCrossVector;
-    private static CoordsZX recTemp = new CoordsZX();
     private static int rec_iteration = 0;
     private static int REC_LIMIT = 36;
 
     private void Awake()
     {
-        var tileA = 0.0f;
-        var tileC = 0.0f;
+        var maxOffsetX = 0.0f;
+        var maxOffsetZ = 0.0f;
         corner = new Vector3(cornerTile.transform.position.x - cellSize * 0.5f, 0, cornerTile.transform.position.z - cellSize * 0.5f);
         for (int i = 0; i < tiles.Count; i++)
         {
@@ -47,18 +46,18 @@ public class Matrix : MonoBehaviour
                 continue;
             }
             float temp = tiles[i].transform.position.x - corner.x;
-            if (temp > tileA)
+            if (temp > maxOffsetX)
             {
-                tileA = temp;
+                maxOffsetX = temp;
             }
             temp = tiles[i].transform.position.z - corner.z;
-            if (temp > tileC)
+            if (temp > maxOffsetZ)
             {
-                tileC = temp;
+                maxOffsetZ = temp;
             }
         }
-        cellsX = Mathf.CeilToInt((tileA + cellSize * 0.5f) / cellSize);
-        cellsZ = Mathf.CeilToInt((tileC + cellSize * 0.5f) / cellSize);
+        cellsX = Mathf.CeilToInt((maxOffsetX + cellSize * 0.5f) / cellSize);
+        cellsZ = Mathf.CeilToInt((maxOffsetZ + cellSize * 0.5f) / cellSize);
         matrix = new GameObject[cellsZ][];
         for (int y = 0; y < cellsZ; y++)
         {
@@ -100,7 +99,7 @@ public class Matrix : MonoBehaviour
         path = new List<Vector3>();
         var startCoord = NearestWalkableCoordinates(start, finish);
         var finishCoord = NearestWalkableCoordinates(finish, start);
-        SearchPath3(startCoord.z, startCoord.x, finishCoord.z, finishCoord.x, searchShortest);
+        SearchPathAroundObstacles(startCoord.z, startCoord.x, finishCoord.z, finishCoord.x, searchShortest);
         if (recPathCoords.Count > 0)
         {
             PathPostProcess_RemoveLoop();
@@ -116,31 +115,31 @@ public class Matrix : MonoBehaviour
     {
         List<Vector3> path = new List<Vector3>();
         int i;
-        Vector3 smpWay = Vector3.zero;
+        Vector3 cornerPoint = Vector3.zero;
         var t = new Vector3(start.x, start.y, finish.z);
         if (!Physics.Raycast(start, t - start, (t - start).magnitude, wallLayers))
         {
             if (!Physics.Raycast(t, finish - t, (finish - t).magnitude, wallLayers))
             {
-                smpWay = t;
+                cornerPoint = t;
             }
         }
-        if (smpWay == Vector3.zero)
+        if (cornerPoint == Vector3.zero)
         {
             t = new Vector3(finish.x, start.y, start.z);
             if (!Physics.Raycast(start, t - start, (t - start).magnitude, wallLayers))
             {
                 if (!Physics.Raycast(t, finish - t, (finish - t).magnitude, wallLayers))
                 {
-                    smpWay = t;
+                    cornerPoint = t;
                 }
             }
         }
-        if (smpWay != Vector3.zero)
+        if (cornerPoint != Vector3.zero)
         {
-            var coordS = NearestWalkableCoordinates(start, smpWay);
-            var coordM = NearestWalkableCoordinates(smpWay, finish);
-            var coordF = NearestWalkableCoordinates(finish, smpWay);
+            var coordS = NearestWalkableCoordinates(start, cornerPoint);
+            var coordM = NearestWalkableCoordinates(cornerPoint, finish);
+            var coordF = NearestWalkableCoordinates(finish, cornerPoint);
             if (!CellWalkable(coordM))
             {
                 return null;
@@ -235,50 +234,49 @@ public class Matrix : MonoBehaviour
 
     CoordsZX NearestWalkableCoordinates(Vector3 point, Vector3 pointTarget)
     {
-        int i, j;
+        int i;
         int startX, maxX, startZ, maxZ;
-        CoordsZX coords = new CoordsZX();
         point.x = Mathf.Clamp(point.x, corner.x, corner.x + cellSize * cellsX);
         point.z = Mathf.Clamp(point.z, corner.z, corner.z + cellSize * cellsZ);
-        coords = GetCoords(point);
+        CoordsZX coords = GetCoords(point);
         if (CellWalkable(coords.z, coords.x))
         {
             return coords;
         }
         int dist = 20;
-        for (int X = 1; X < dist; X++)
+        for (int radius = 1; radius < dist; radius++)
         {
-            if (coords.x - X < 0)
+            if (coords.x - radius < 0)
             {
                 startX = 0;
             }
             else
             {
-                startX = coords.x - X;
+                startX = coords.x - radius;
             }
-            if (coords.x + X >= cellsX)
+            if (coords.x + radius >= cellsX)
             {
                 maxX = cellsX - 1;
             }
             else
             {
-                maxX = coords.x + X;
+                maxX = coords.x + radius;
             }
-            if (coords.z - X < 0)
+            if (coords.z - radius < 0)
             {
                 startZ = 0;
             }
             else
             {
-                startZ = coords.z - X;
+                startZ = coords.z - radius;
             }
-            if (coords.z + X >= cellsZ)
+            if (coords.z + radius >= cellsZ)
             {
                 maxZ = cellsZ - 1;
             }
             else
             {
-                maxZ = coords.z + X;
+                maxZ = coords.z + radius;
             }
             for (i = startX; i <= maxX; i++)
             {
@@ -310,7 +308,7 @@ public class Matrix : MonoBehaviour
     void PathPostProcess_DetourRemoving()
     {
         recPreDetectMatrix.Clear();
-        int i, j, k, r;
+        int i, j, k;
         bool exec = true;
         //подготовка текущего пути 
         for (i = 0; i < recPathCoords.Count; i++)
@@ -466,7 +464,7 @@ public class Matrix : MonoBehaviour
         }
     }
 
-    void PathPostProcess_StairsRomoving()
+    void PathPostProcess_StairsRemoving()
     {
         recPreDetectMatrix.Clear();
         int i;
@@ -612,8 +610,7 @@ public class Matrix : MonoBehaviour
 
     void PathPostProcess_RemoveLoop()
     {
-        List<CoordsZX> pathBuffer = new List<CoordsZX>();
-        int i = 0, j;
+        int i, j;
         int startPos = 0, len = 0;
         for (i = 0; i < recPathCoords.Count; i++)
         {
@@ -703,7 +700,7 @@ public class Matrix : MonoBehaviour
         return pathCoords;
     }
 
-    private void SearchPath3(int z1, int x1, int z2, int x2, bool searchShortest)
+    private void SearchPathAroundObstacles(int z1, int x1, int z2, int x2, bool searchShortest)
     {
         recPrePath.Clear();
         recCurrentCoords = new CoordsZX();
@@ -803,13 +800,13 @@ public class Matrix : MonoBehaviour
         }
     }
 
-    bool HasWall(int zz1, int xx1, int zz2, int xx2)
+    bool HasWall(int z1, int x1, int z2, int x2)
     {
-        if (!CellWalkable(zz2, xx2))
+        if (!CellWalkable(z2, x2))
         {
             return true;
         }
-        if (Physics.Raycast(GetPoint(zz1, xx1), GetPoint(zz2, xx2) - GetPoint(zz1, xx1), cellSize * 1.2f, wallLayers))
+        if (Physics.Raycast(GetPoint(z1, x1), GetPoint(z2, x2) - GetPoint(z1, x1), cellSize * 1.2f, wallLayers))
         {
             return true;
         }

@@ -75,9 +75,9 @@ public class Pooler : MonoBehaviour
         var free = FreePoolsObject(prefab);
         if(free == null)
         {
-            Pool fpool = new Pool(prefab, DefaultMaxSize);
-            pools.Add(fpool);
-            return fpool.GetFreeObject(prefab);
+            Pool newPool = new Pool(prefab, DefaultMaxSize);
+            pools.Add(newPool);
+            return newPool.GetFreeObject(prefab);
         }
         else
         {
@@ -204,12 +204,12 @@ public class Pooler : MonoBehaviour
 
         public void ClearNullReferences()
         {
-            List<PoolingObject> kal = new List<PoolingObject>();
+            List<PoolingObject> nullObjects = new List<PoolingObject>();
             foreach (var o in objects)
             {
                 if(o == null)
                 {
-                    kal.Add(o);
+                    nullObjects.Add(o);
                 }
             }
             for (int i = 0; i < FreedObject.Count; i++)
@@ -220,9 +220,9 @@ public class Pooler : MonoBehaviour
                     i--;
                 }
             }
-            for (var index = 0; index < kal.Count; index++)
+            for (var index = 0; index < nullObjects.Count; index++)
             {
-                objects.Remove(kal[index]);
+                objects.Remove(nullObjects[index]);
             }
         }
         
@@ -314,16 +314,16 @@ public class Pooler : MonoBehaviour
                     }
                 }
             }
-            PoolingObject first_free = GenerateObject(prefab);
-            if(first_free == null)
+            PoolingObject newObject = GenerateObject(prefab);
+            if(newObject == null)
             {
                 return null;
             }
             else
             {
-                first_free.free = false;
-                first_free.gameObject.SetActive(true);
-                return first_free;
+                newObject.free = false;
+                newObject.gameObject.SetActive(true);
+                return newObject;
             }
         }
     }

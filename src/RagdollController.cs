@@ -59,16 +59,16 @@ public class RagdollController : MonoBehaviour
     [ContextMenu("AutoSetup")]
     public void AutoSetup()
     {
-        Rigidbody[] array = animator != null ? animator.gameObject.GetComponentsInChildren<Rigidbody>() : gameObject.GetComponentsInChildren<Rigidbody>();
+        Rigidbody[] rigidbodies = animator != null ? animator.gameObject.GetComponentsInChildren<Rigidbody>() : gameObject.GetComponentsInChildren<Rigidbody>();
         int index = 0;
-        int bonesCount = System.Array.FindAll(array, rb => rb.gameObject != gameObject).Length;
+        int bonesCount = System.Array.FindAll(rigidbodies, rb => rb.gameObject != gameObject).Length;
         bonesRB = new Rigidbody[bonesCount];
         bonesColliders = new Collider[bonesCount];
-        for(int i = 0; i < array.Length; i++)
+        for(int i = 0; i < rigidbodies.Length; i++)
         {
-            if(array[i].gameObject == this.gameObject)
+            if(rigidbodies[i].gameObject == this.gameObject)
             {
-                mainRB = array[i];
+                mainRB = rigidbodies[i];
                 if (mainRB.TryGetComponent(out Collider col))
                 {
                     mainCollider = col;
@@ -76,15 +76,15 @@ public class RagdollController : MonoBehaviour
             }
             else
             {
-                if (array[i].TryGetComponent(out Collider col))
+                if (rigidbodies[i].TryGetComponent(out Collider col))
                 {
                     bonesColliders[index] = col;
                 }
 
-                bonesRB[index] = array[i];
+                bonesRB[index] = rigidbodies[i];
                 index++;
-                array[i].gameObject.layer = ragdollLayer;
-                array[i].linearDamping = drag;
+                rigidbodies[i].gameObject.layer = ragdollLayer;
+                rigidbodies[i].linearDamping = drag;
             }    
         }
     }
