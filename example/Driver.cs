@@ -72,7 +72,7 @@ public static class Driver
             Host.Frame(Step);
             time += Step;
         }
-        while (time < 0.1f || time < 3f && Player.all.Exists(p => p.IsMove || p.TeleportationProcess || p.BeleportationProcess));
+        while (time < 0.1f || time < 3f && Player.all.Exists(p => p.IsMove || p.TeleportationProcess || p.BounceProcess));
         Host.SetMove(Vector2.zero);
         Host.Run(0.3f, Step);
     }

@@ -72,8 +72,8 @@ public class Peaks : TriggerGO_Base
 
     public void Animation_Begin()
     {
-        // The exact float compare holds because the shown code only ever sets the multiplier to
-        // exactly -1, 0 or 1.
+        // The exact float compare holds because the multiplier is only ever set to exactly -1, 0
+        // or 1.
         if (animator.GetFloat("speed_multiplier") == -1f)
         {
             animator.SetFloat("speed_multiplier", 0f);

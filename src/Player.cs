@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
@@ -58,7 +57,7 @@ public class Player : MonoBehaviour
             if (value == true) StopStep();
         }
     }
-    public bool BeleportationProcess { get => bounceProcess; }
+    public bool BounceProcess { get => bounceProcess; }
     private bool bounceProcess;
     private bool hasCrown;
     private bool death;
@@ -341,7 +340,7 @@ public class Player : MonoBehaviour
                 colors.Add(mats[m].color);
             }
             renderers[i].materials = mats;
-            materials.AddRange(mats.ToList());
+            materials.AddRange(mats);
             renderers[i].shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
         }
 
@@ -351,13 +350,9 @@ public class Player : MonoBehaviour
             crownRB.isKinematic = false;
         }
 
-        bool effects_activate = false;
-        if (effects_activate == false)
+        for (int i = 0; i < deathEffects.Count; i++)
         {
-            for (int i = 0; i < deathEffects.Count; i++)
-            {
-                deathEffects[i].gameObject.SetActive(true);
-            }
+            deathEffects[i].gameObject.SetActive(true);
         }
         while (timer < max_timer)
         {
@@ -458,7 +453,7 @@ public class Player : MonoBehaviour
         {
             if (original && all[i] != this && all[i].death == false)
             {
-                float distY = 0.0f;
+                float markerY = 0.0f;
                 if (IsLocked(all[i].transform.position - this.transform.position, cellSize * 1.49f) == false &&
                    Physics.Raycast((all[i].transform.position + transform.position) * 0.5f + Vector3.up * 0.5f, Vector3.down, 0.6f, walkableLayerMask) == true)
                 {
@@ -466,9 +461,9 @@ public class Player : MonoBehaviour
                     {
                         if (Mathf.Abs(Mathf.Abs(transform.position.z - all[i].transform.position.z) - cellSize * 2) <= 0.05)
                         {
-                            distY = collapseMarker.transform.localPosition.y;
+                            markerY = collapseMarker.transform.localPosition.y;
                             collapseMarker.transform.position = (transform.position + all[i].transform.position) * 0.5f;
-                            collapseMarker.transform.localPosition = collapseMarker.transform.localPosition.ToY(distY);
+                            collapseMarker.transform.localPosition = collapseMarker.transform.localPosition.ToY(markerY);
                             collapseMarker.transform.localScale = Vector3.one;
                             collapseMarkerSound.UnPause();
                             return;
@@ -478,9 +473,9 @@ public class Player : MonoBehaviour
                     {
                         if (Mathf.Abs(Mathf.Abs(transform.position.x - all[i].transform.position.x) - cellSize * 2) <= 0.05)
                         {
-                            distY = collapseMarker.transform.localPosition.y;
+                            markerY = collapseMarker.transform.localPosition.y;
                             collapseMarker.transform.position = (transform.position + all[i].transform.position) * 0.5f;
-                            collapseMarker.transform.localPosition = collapseMarker.transform.localPosition.ToY(distY);
+                            collapseMarker.transform.localPosition = collapseMarker.transform.localPosition.ToY(markerY);
                             collapseMarker.transform.localScale = Vector3.one;
                             collapseMarkerSound.UnPause();
                             return;

@@ -166,9 +166,9 @@ public class Pouf : TriggerGO_Base
 
     public void NormalizePos()
     {
-        float c_div2 = cellSize * 0.5f;
-        float posx = (((int)(Mathf.Abs(transform.position.x) / cellSize)) * cellSize + c_div2) * Mathf.Sign(transform.position.x);
-        float posz = (((int)(Mathf.Abs(transform.position.z) / cellSize)) * cellSize + c_div2) * Mathf.Sign(transform.position.z);
+        float halfCell = cellSize * 0.5f;
+        float posx = (((int)(Mathf.Abs(transform.position.x) / cellSize)) * cellSize + halfCell) * Mathf.Sign(transform.position.x);
+        float posz = (((int)(Mathf.Abs(transform.position.z) / cellSize)) * cellSize + halfCell) * Mathf.Sign(transform.position.z);
         transform.position = new Vector3(posx, transform.position.y, posz);
     }
 
@@ -189,9 +189,9 @@ public class Pouf : TriggerGO_Base
 
     public Vector3 NormalizePos(Vector3 pos)
     {
-        float c_div2 = cellSize * 0.5f;
-        float x = (((int)(Mathf.Abs(pos.x) / cellSize)) * cellSize + c_div2) * Mathf.Sign(pos.x);
-        float z = (((int)(Mathf.Abs(pos.z) / cellSize)) * cellSize + c_div2) * Mathf.Sign(pos.z);
+        float halfCell = cellSize * 0.5f;
+        float x = (((int)(Mathf.Abs(pos.x) / cellSize)) * cellSize + halfCell) * Mathf.Sign(pos.x);
+        float z = (((int)(Mathf.Abs(pos.z) / cellSize)) * cellSize + halfCell) * Mathf.Sign(pos.z);
         return new Vector3(x, 0f, z);
     }
 }

@@ -135,11 +135,11 @@ public class TriggerButton : TriggerGO_Base
 
     public void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.TryGetComponent<Pouf>(out Pouf player))
+        if (other.gameObject.TryGetComponent<Pouf>(out Pouf pouf))
         {
-            if (!player_entry.Contains(player.gameObject))
+            if (!player_entry.Contains(pouf.gameObject))
             {
-                player_entry.Add(player.gameObject);
+                player_entry.Add(pouf.gameObject);
             }
             OnTriggerEnter_Effect(null);
         }
@@ -147,11 +147,11 @@ public class TriggerButton : TriggerGO_Base
 
     void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.TryGetComponent<Pouf>(out Pouf player))
+        if (other.gameObject.TryGetComponent<Pouf>(out Pouf pouf))
         {
-            if (player_entry.Contains(player.gameObject))
+            if (player_entry.Contains(pouf.gameObject))
             {
-                player_entry.Remove(player.gameObject);
+                player_entry.Remove(pouf.gameObject);
             }
             OnTriggerExit_Effect(null);
         }
