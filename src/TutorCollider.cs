@@ -38,16 +38,16 @@ public class TutorCollider : MonoBehaviour
             switch (tutor)
             {
                 case "up":
-                    target = new Vector2(0, 1);
+                    target = Vector2.up;
                     break;
                 case "down":
-                    target = new Vector2(0, -1);
+                    target = Vector2.down;
                     break;
                 case "left":
-                    target = new Vector2(-1, 0);
+                    target = Vector2.left;
                     break;
                 case "right":
-                    target = new Vector2(1, 0);
+                    target = Vector2.right;
                     break;
             }
 

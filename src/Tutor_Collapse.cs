@@ -10,7 +10,7 @@ public class Tutor_Collapse : MonoBehaviour
     public UnityEvent onFinishEvent;
 
     Vector3 lastPlayerPos;
-    int players;
+    int playersAtStart;
 
     void Start()
     {
@@ -20,12 +20,12 @@ public class Tutor_Collapse : MonoBehaviour
         wayView.finish = point;
         wayView.UpdatePath();
 
-        players = Player.all.Count;
+        playersAtStart = Player.all.Count;
     }
 
     void Update()
     {
-        if(Player.all.Count < players)
+        if(Player.all.Count < playersAtStart)
         {
             wayView.Clear();
             gameObject.SetActive(false);

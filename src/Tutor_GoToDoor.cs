@@ -13,7 +13,7 @@ public class Tutor_GoToDoor : MonoBehaviour
         lastPlayerPos = player.transform.position;
 
         wayView.start = player.transform;
-        wayView.finish = door.transform;
+        wayView.finish = door;
         wayView.UpdatePath();
     }
 

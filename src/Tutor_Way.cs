@@ -63,12 +63,12 @@ public class Tutor_Way : MonoBehaviour
         {
             PoolingObject obj = Pooler.Instance.GetObject(wayPointPrefab);
             obj.transform.SetParent(transform);
-            obj.gameObject.transform.localScale = Vector3.one * Random.Range(randomizePointsSize.x, randomizePointsSize.y);
+            obj.transform.localScale = Vector3.one * Random.Range(randomizePointsSize.x, randomizePointsSize.y);
             markers.Add(obj.gameObject);
 
             if (i == 0)
             {
-                markers[i].transform.position = start.transform.position.ToY(transform.position.y);
+                markers[i].transform.position = start.position.ToY(transform.position.y);
             }
             else
             {

@@ -16,8 +16,7 @@ public class UI_HelpWidget : MonoBehaviour
     {
         if (root.gameObject.activeSelf)
         {
-            Camera cam = Camera.main;
-            root.transform.rotation = Quaternion.LookRotation(cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)).direction);
+            root.rotation = Quaternion.LookRotation(Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)).direction);
         }
     }
 

@@ -9,15 +9,15 @@ using UnityEngine;
 public class UI_LevelMenu : UI_Screen_Input
 {
     public Animator animator;
-    private bool trigger_finished = true;
+    private bool animationFinished = true;
 
     public override void Show(bool clickSound = false)
     {
         base.Show(clickSound);
         animator.SetFloat("speed_multiplier", 1f);
-        if (trigger_finished)
+        if (animationFinished)
         {
-            trigger_finished = false;
+            animationFinished = false;
         }
     }
 
@@ -25,9 +25,9 @@ public class UI_LevelMenu : UI_Screen_Input
     {
         base.Hide(clickSound);
         animator.SetFloat("speed_multiplier", -1f);
-        if (trigger_finished)
+        if (animationFinished)
         {
-            trigger_finished = false;
+            animationFinished = false;
         }
     }
 
@@ -39,7 +39,7 @@ public class UI_LevelMenu : UI_Screen_Input
         if (animator.GetFloat("speed_multiplier") == -1f)
         {
             animator.SetFloat("speed_multiplier", 0f);
-            trigger_finished = true;
+            animationFinished = true;
             gameObject.SetActive(false);
             exitPressed = false;
         }
@@ -51,7 +51,7 @@ public class UI_LevelMenu : UI_Screen_Input
         if (animator.GetFloat("speed_multiplier") == 1f)
         {
             animator.SetFloat("speed_multiplier", 0f);
-            trigger_finished = true;
+            animationFinished = true;
         }
     }
 

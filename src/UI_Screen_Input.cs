@@ -23,7 +23,7 @@ public class UI_Screen_Input : UI_Screen_Base
     /// Update ignores all input for this many seconds: 1 after start, 0.2 after each Show. This
     /// keeps the press that opened the screen from acting on it.
     /// </summary>
-    private float exitControlDelay = 1f;
+    private float inputDelay = 1f;
     protected InputAction exitAction;
     protected InputAction moveAction;
     protected InputAction applyAction;
@@ -52,9 +52,9 @@ public class UI_Screen_Input : UI_Screen_Base
             return;
         }
 
-        if (exitControlDelay > 0f)
+        if (inputDelay > 0f)
         {
-            exitControlDelay -= Time.deltaTime;
+            inputDelay -= Time.deltaTime;
             return;
         }
 
@@ -184,7 +184,7 @@ public class UI_Screen_Input : UI_Screen_Base
         }
         elements[currentElement].Focused();
         gameObject.SetActive(true);
-        exitControlDelay = 0.2f;
+        inputDelay = 0.2f;
     }
 
     public override void Hide(bool clickSound = false)

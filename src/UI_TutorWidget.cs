@@ -22,8 +22,7 @@ public class UI_TutorWidget : MonoBehaviour
     {
         if (root.gameObject.activeSelf)
         {
-            var camera = Camera.main;
-            root.transform.rotation = Quaternion.LookRotation(camera.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0f)).direction);
+            root.rotation = Quaternion.LookRotation(Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0f)).direction);
         }
     }
 
